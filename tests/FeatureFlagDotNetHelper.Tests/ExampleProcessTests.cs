@@ -10,7 +10,7 @@ namespace FeatureFlagDotNetHelper.Tests
     {
         static readonly string OutputFolder = AppDomain.CurrentDomain.BaseDirectory;
 
-        static string NewFolder()
+        internal static string NewFolder()
         {
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
         }

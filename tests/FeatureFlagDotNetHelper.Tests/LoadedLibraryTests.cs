@@ -8,7 +8,7 @@ namespace FeatureFlagDotNetHelper.Tests
     // An install folder with the stand-in FeatureFlagHelper.dll and its FeatureFlags.txt, loaded once by Init(folder).
     public class FlagFolder
     {
-        public readonly string Path = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        public readonly string Path = ExampleProcessTests.NewFolder();
         public readonly bool Loaded;
 
         public FlagFolder()
