@@ -15,6 +15,14 @@ namespace FeatureFlagDotNetHelper.Tests
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
         }
 
+        // Lays the stand-in FeatureFlagHelper.dll and a FeatureFlags.txt of these lines into folder.
+        internal static string LayOutLibrary(string folder, params string[] flags)
+        {
+            File.Copy(Path.Combine(OutputFolder, "FeatureFlagHelper.dll"), Path.Combine(folder, "FeatureFlagHelper.dll"));
+            File.WriteAllLines(Path.Combine(folder, "FeatureFlags.txt"), flags);
+            return folder;
+        }
+
         static string RunExample(string home, params string[] args)
         {
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(OutputFolder, "FeatureFlagExample.exe") + "\" \"" + string.Join("\" \"", args) + "\"")
@@ -56,9 +64,8 @@ namespace FeatureFlagDotNetHelper.Tests
         [Fact]
         public void InitWithoutFolderFindsTheLibraryThroughTheCurrentUsersInstallFolder()
         {
-            string home = NewFolder(), install = NewFolder() + "/", receiver = Directory.CreateDirectory(install + "Receiver").FullName;
-            File.Copy(Path.Combine(OutputFolder, "FeatureFlagHelper.dll"), Path.Combine(receiver, "FeatureFlagHelper.dll"));
-            File.WriteAllText(Path.Combine(receiver, "FeatureFlags.txt"), "isSoftwareRenderingEnabledforSelfService=true\nRetries=7\n");
+            string home = NewFolder(), install = NewFolder() + "/";
+            LayOutLibrary(Directory.CreateDirectory(install + "Receiver").FullName, "isSoftwareRenderingEnabledforSelfService=true", "Retries=7");
             string key = Directory.CreateDirectory(Path.Combine(home, ".mono/registry/CurrentUser/software/obrotro/install/ica client")).FullName;
             File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"InstallFolder\" type=\"string\">" + install + "</value></values>");
 

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 using Helper = FeatureFlagDotNetHelper.FeatureFlagDotNetHelper;
 
@@ -8,17 +6,13 @@ namespace FeatureFlagDotNetHelper.Tests
     // An install folder with the stand-in FeatureFlagHelper.dll and its FeatureFlags.txt, loaded once by Init(folder).
     public class FlagFolder
     {
-        public readonly string Path = ExampleProcessTests.NewFolder();
+        public readonly string Path = ExampleProcessTests.LayOutLibrary(ExampleProcessTests.NewFolder(),
+            "NewUI=true", "LegacyUI=false", "StoreUrl=https://store.example/Apps", "Retries=42",
+            "isAuthmanLiteEnabled=false", "isIcaFileInMemoryEnabled=1", "GetUpdaterChannelingConfig=2");
         public readonly bool Loaded;
 
         public FlagFolder()
         {
-            File.Copy(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FeatureFlagHelper.dll"), System.IO.Path.Combine(Path, "FeatureFlagHelper.dll"));
-            File.WriteAllLines(System.IO.Path.Combine(Path, "FeatureFlags.txt"), new[]
-            {
-                "NewUI=true", "LegacyUI=false", "StoreUrl=https://store.example/Apps", "Retries=42",
-                "isAuthmanLiteEnabled=false", "isIcaFileInMemoryEnabled=1", "GetUpdaterChannelingConfig=2"
-            });
             Loaded = Helper.GetFeatureFlagHelper().Init(Path);
         }
     }
