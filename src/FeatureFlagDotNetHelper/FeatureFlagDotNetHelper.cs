@@ -169,7 +169,10 @@ namespace FeatureFlagDotNetHelper
                 {
                     installpath = GetInstallPath();
                     featureFlagDLLPath = installpath + FeatureFlagDotNetHelper.Receiver + FeatureFlagDotNetHelper.FeatureFlagHelperDLL;
-                    _hFeatureFlagHelper = LoadLibrary(featureFlagDLLPath);
+                    if (installpath != "")
+                    {
+                        _hFeatureFlagHelper = LoadLibrary(featureFlagDLLPath);
+                    }
                 }
                 else
                 {

@@ -28,7 +28,8 @@ namespace FeatureFlagDotNetHelper.Tests
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(OutputFolder, "FeatureFlagExample.exe") + "\" \"" + string.Join("\" \"", args) + "\"")
             {
                 UseShellExecute = false,
-                RedirectStandardOutput = true
+                RedirectStandardOutput = true,
+                WorkingDirectory = home
             };
             start.EnvironmentVariables["HOME"] = home;
             using (Process example = Process.Start(start))
@@ -64,8 +65,10 @@ namespace FeatureFlagDotNetHelper.Tests
         [Fact]
         public void InitWithoutFolderFindsTheLibraryThroughTheCurrentUsersInstallFolder()
         {
-            string home = NewFolder(), install = NewFolder() + "/";
+            string home = NewFolder(), install = home + "/";
             LayOutLibrary(Directory.CreateDirectory(install + "Receiver").FullName, "isSoftwareRenderingEnabledforSelfService=true", "Retries=7");
+            // Without an InstallFolder value, the Receiver folder under the working directory is not searched.
+            Assert.StartsWith("Init: False\n", RunExample(home, ""));
             string key = Directory.CreateDirectory(Path.Combine(home, ".mono/registry/CurrentUser/software/obrotro/install/ica client")).FullName;
             File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"InstallFolder\" type=\"string\">" + install + "</value></values>");
 
