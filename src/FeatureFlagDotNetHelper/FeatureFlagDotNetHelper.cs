@@ -136,7 +136,7 @@ namespace FeatureFlagDotNetHelper
             _hFeatureFlagHelper = IntPtr.Zero;
         }
 
-        private bool IntializeFeatureFlagLibrary(string path)
+        private bool InitializeFeatureFlagLibrary(string path)
         {
             if (_hFeatureFlagHelper != IntPtr.Zero &&
                 _ptrisFeatureEnabledHandler != null  &&
@@ -255,7 +255,7 @@ namespace FeatureFlagDotNetHelper
 
         public bool Init(string path = "")
         {
-            return IntializeFeatureFlagLibrary(path);
+            return InitializeFeatureFlagLibrary(path);
         }
 
         public bool isFeatureEnabled(string strFeatureKey, ref FEATURE_FLAG_STATUS FeatureFlagStatus)
